@@ -1,6 +1,8 @@
 using BepInEx;
+using BepInEx.Configuration;
 using BepInEx.Logging;
 using BepInEx.Unity.IL2CPP;
+using UnityEngine.InputSystem;
 
 namespace ZalvaTix;
 
@@ -9,9 +11,15 @@ namespace ZalvaTix;
 internal class Plugin : BasePlugin
 {
     public static ManualLogSource Logger;
+    /// <summary>
+    /// Named "Key", so the table lists it under its section.
+    /// </summary>
+    public static ConfigEntry<Key> ToggleKey;
 
     public override void Load()
     {
         Logger = Log;
+        ToggleKey = Config.Bind("Keys table", "Key", Key.F9);
+        AddComponent<KeysWindow>();
     }
 }
