@@ -27,19 +27,15 @@ public class ButtonControl : InputControl
     public bool wasPressedThisFrame { get; internal set; }
 }
 
-public class KeyControl : ButtonControl
-{
-}
-
 public class Keyboard
 {
     public static Keyboard current { get; } = new();
-    /// Control names are the key's name with a lower-case first letter, as in "<Keyboard>/leftShift".
-    private readonly Dictionary<string, KeyControl> _keys = Enum.GetValues<Key>().Skip(1)
-        .Select(key => new KeyControl { name = char.ToLowerInvariant(key.ToString()[0]) + key.ToString().Substring(1), displayName = key.ToString() })
+    /// One control a key but None; its name is the key's with a lower-case first letter, as in "<Keyboard>/leftShift".
+    private readonly Dictionary<string, ButtonControl> _keys = Enum.GetValues<Key>().Skip(1)
+        .Select(key => new ButtonControl { name = char.ToLowerInvariant(key.ToString()[0]) + key.ToString().Substring(1), displayName = key.ToString() })
         .ToDictionary(control => control.name, StringComparer.OrdinalIgnoreCase);
 
-    public KeyControl this[Key key] => _keys[key.ToString()];
+    public ButtonControl this[Key key] => _keys[key.ToString()];
     public InputControl TryGetChildControl(string path) => _keys.TryGetValue(path, out var control) ? control : null;
     internal void Release() { foreach (var key in _keys.Values) key.wasPressedThisFrame = false; }
 }

@@ -48,7 +48,7 @@ public static class PlayerPrefs
     public static void Save() { }
 }
 
-public class MonoBehaviour : Il2CppInterop.Runtime.InteropTypes.Il2CppObjectBase
+public class MonoBehaviour
 {
     public MonoBehaviour(IntPtr pointer) { }
 }
