@@ -367,8 +367,8 @@ internal class EvrivikLayout
         }
 
         Event current = Event.current;
-        // A press anywhere on the row, not just the track, grabs the slider.
-        if (current.type == EventType.MouseDown && EvrivikGui.Contains(rect, current.mousePosition))
+        // A press anywhere on the row, not just the track, grabs the slider while controls are enabled.
+        if (GUI.enabled && current.type == EventType.MouseDown && EvrivikGui.Contains(rect, current.mousePosition))
         {
             _activeSlider = id;
             EvrivikGui.Use(current);
@@ -403,7 +403,7 @@ internal class EvrivikLayout
         Event current = Event.current;
         if (current.type == EventType.MouseDown)
         {
-            if (EvrivikGui.Contains(rect, current.mousePosition))
+            if (GUI.enabled && EvrivikGui.Contains(rect, current.mousePosition))
             {
                 _focusedField = id;
                 focused = true;
