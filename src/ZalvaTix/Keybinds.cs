@@ -278,7 +278,7 @@ internal static class Names
             if (control != null && !string.IsNullOrEmpty(control.displayName)) return control.displayName;
         }
         catch { }
-        // E.g. "leftShift" becomes "Left Shift"; an empty tail stays empty.
-        return tail.Length > 0 ? char.ToUpperInvariant(tail[0]) + Spaced(tail.Substring(1)) : tail;
+        // E.g. "leftShift" becomes "Left Shift" and "w" "W"; an empty tail stays empty.
+        return tail.Length > 1 ? char.ToUpperInvariant(tail[0]) + Spaced(tail.Substring(1)) : tail.ToUpperInvariant();
     }
 }
