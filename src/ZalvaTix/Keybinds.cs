@@ -75,7 +75,7 @@ internal static class Bindings
 
     /// The game's input asset, or null while the input manager or its
     /// PlayerInput is missing.
-    public static UnityEngine.InputSystem.InputActionAsset Asset
+    public static InputActionAsset Asset
     {
         get
         {
@@ -194,7 +194,7 @@ internal static class Bindings
         {
             // The map is cast through the interop layer so the rebinding extension can take it as
             // a collection.
-            UnityEngine.InputSystem.InputActionRebindingExtensions.RemoveAllBindingOverrides(maps[i].Cast<UnityEngine.InputSystem.IInputActionCollection2>());
+            InputActionRebindingExtensions.RemoveAllBindingOverrides(maps[i].Cast<IInputActionCollection2>());
         }
         // Saving afterwards persists the cleared overrides.
         SaveGame();
